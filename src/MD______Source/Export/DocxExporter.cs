@@ -478,7 +478,9 @@ namespace MdEditan.Export
         private static int CreateNumberingInstance(Numbering numbering, int abstractNumberId)
         {
             _nextNumId++;
-            numbering.Append(new NumberingInstance(new AbstractNumId { Val = abstractNumberId })
+            // 同じ abstractNum を使う番号は続き番号になるため、新しいリストは 1 から始め直す
+            numbering.Append(new NumberingInstance(new AbstractNumId { Val = abstractNumberId },
+                new LevelOverride(new StartOverrideNumberingValue { Val = 1 }) { LevelIndex = 0 })
             {
                 NumberID = _nextNumId
             });
