@@ -297,7 +297,7 @@ namespace MdEditan.Export
 
             if (inline.Code)
             {
-                formatting.Append(new RunFonts { Ascii = CodeFont, HighAnsi = CodeFont, EastAsia = CodeFont });
+                formatting.PrependChild(new RunFonts { Ascii = CodeFont, HighAnsi = CodeFont, EastAsia = CodeFont }); // rFonts は rPr の先頭
                 formatting.Append(new Shading { Val = ShadingPatternValues.Clear, Color = "auto", Fill = "F2F3F5" });
             }
 
