@@ -28,6 +28,8 @@ namespace MdEditan.Tests
             using var run = new ExportRun().Run("""
                 [{ "type": "listItem", "ordered": true, "inlines": [{ "text": "1" }] },
                  { "type": "listItem", "ordered": true, "inlines": [{ "text": "2" }] },
+                 { "type": "listItem", "depth": 1, "inlines": [{ "text": "sub" }] },
+                 { "type": "listItem", "ordered": true, "inlines": [{ "text": "3" }] },
                  { "type": "para", "inlines": [{ "text": "between" }] },
                  { "type": "listItem", "ordered": true, "inlines": [{ "text": "1" }] },
                  { "type": "listItem", "inlines": [{ "text": "bullet" }] },
@@ -35,12 +37,12 @@ namespace MdEditan.Tests
                  { "type": "listItem", "inlines": [{ "text": "bullet" }] }]
                 """);
             var ids = run.Body.Elements<Paragraph>().Where(p => p.InnerText != "between").Select(NumId).ToList();
-            Assert.Equal(ids[0], ids[1]);
-            Assert.Equal(3, new[] { ids[0], ids[2], ids[4] }.Distinct().Count());
-            Assert.Equal(new[] { 1, 1 }, new[] { ids[3], ids[5] });
+            Assert.Equal(new[] { ids[0], ids[0] }, new[] { ids[1], ids[3] }); // a deeper bullet doesn't end the list
+            Assert.Equal(3, new[] { ids[0], ids[4], ids[6] }.Distinct().Count());
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { ids[2], ids[5], ids[7] });
 
             var instances = run.Main.NumberingDefinitionsPart!.Numbering!.Elements<NumberingInstance>();
-            foreach (var id in new[] { ids[0], ids[2], ids[4] })
+            foreach (var id in new[] { ids[0], ids[4], ids[6] })
             {
                 var instance = instances.Single(n => n.NumberID!.Value == id);
                 Assert.Equal(2, instance.AbstractNumId!.Val!.Value);

@@ -22,6 +22,7 @@ namespace MdEditan.Export
         {
             public string PreviousType { get; set; } = string.Empty;
             public int CurrentOrderedNumId { get; set; }
+            public int CurrentOrderedLevel { get; set; }
         }
 
         public static void Write(string path, IReadOnlyList<DocNode> nodes, string imageBaseFolder)
@@ -147,13 +148,17 @@ namespace MdEditan.Export
             if (node.Ordered)
             {
                 if (ctx.PreviousType != "listItem" || ctx.CurrentOrderedNumId == 0)
+                {
                     ctx.CurrentOrderedNumId = CreateNumberingInstance(ctx.Numbering, OrderedAbstractId);
+                    ctx.CurrentOrderedLevel = level;
+                }
                 numId = ctx.CurrentOrderedNumId;
             }
             else
             {
                 numId = BulletNumId;
-                ctx.CurrentOrderedNumId = 0; // リストが途切れたらカウンタリセット
+                if (level <= ctx.CurrentOrderedLevel)
+                    ctx.CurrentOrderedNumId = 0; // リストが途切れたらカウンタリセット (より深い箇条書きは途切れとみなさない)
             }
             var pProp = new ParagraphProperties(
                 new ParagraphStyleId { Val = "ListParagraph" },
