@@ -46,7 +46,8 @@ namespace MdEditan.Tests
             {
                 var instance = instances.Single(n => n.NumberID!.Value == id);
                 Assert.Equal(2, instance.AbstractNumId!.Val!.Value);
-                Assert.Equal(1, instance.GetFirstChild<LevelOverride>()!.StartOverrideNumberingValue!.Val!.Value);
+                var restarts = instance.Elements<LevelOverride>().Where(o => o.StartOverrideNumberingValue!.Val! == 1);
+                Assert.Equal(new[] { 0, 1, 2, 3, 4 }, restarts.Select(o => o.LevelIndex!.Value)); // nested levels restart too
             }
         }
     }

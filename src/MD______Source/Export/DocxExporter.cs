@@ -483,9 +483,9 @@ namespace MdEditan.Export
         private static int CreateNumberingInstance(Numbering numbering, int abstractNumberId)
         {
             _nextNumId++;
-            // 同じ abstractNum を使う番号は続き番号になるため、新しいリストは 1 から始め直す
-            numbering.Append(new NumberingInstance(new AbstractNumId { Val = abstractNumberId },
-                new LevelOverride(new StartOverrideNumberingValue { Val = 1 }) { LevelIndex = 0 })
+            // 同じ abstractNum を使う番号は続き番号になるため、新しいリストは全レベル 1 から始め直す
+            var restarts = Enumerable.Range(0, 5).Select(i => new LevelOverride(new StartOverrideNumberingValue { Val = 1 }) { LevelIndex = i });
+            numbering.Append(new NumberingInstance(restarts.Prepend<OpenXmlElement>(new AbstractNumId { Val = abstractNumberId }))
             {
                 NumberID = _nextNumId
             });
