@@ -452,8 +452,8 @@ namespace MdEditan.Export
             var numberingPart = main.AddNewPart<NumberingDefinitionsPart>();
             var numbering = new Numbering();
             numbering.Append(MakeAbstractNumbering(1, new[] { "●", "○", "・", "－", "・" }, NumberFormatValues.Bullet, "Segoe UI Symbol"));
-            numbering.Append(MakeAbstractNumbering(2, new[] { "%1.", "%2.", "%3.", "%4.", "%5." }, NumberFormatValues.Decimal, null));
-            numbering.Append(new NumberingInstance(new AbstractNumId { Val = 1 }) { NumberID = 1 });
+            numbering.Append(MakeAbstractNumbering(OrderedAbstractId, new[] { "%1.", "%2.", "%3.", "%4.", "%5." }, NumberFormatValues.Decimal, null));
+            numbering.Append(new NumberingInstance(new AbstractNumId { Val = 1 }) { NumberID = BulletNumId });
             numberingPart.Numbering = numbering;
             numberingPart.Numbering.Save();
             return numbering;
